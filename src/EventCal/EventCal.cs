@@ -199,12 +199,10 @@ namespace EventCal
             {
                 evFile = _parms.Get("events") + ".in";
                 // The output goes under a relative "output" folder, which must already exist
-                // beside the working directory. "H" is an unpadded hour, so 9:05 on 3 Jan 2024
-                // gives 202401030905 and 19:05 gives 2024010319 05 without the space, making names
-                // vary in length.
-                outFile = string.Format(@"output\{0}_{1}.txt",
-                                        _parms.Get("events"), dt.ToString("yyyyMMddHmm")
-                                        );
+                // in the working directory. 9:05 on 3 Jan 2024 gives 202401030905.
+                outFile = Path.Combine("output", string.Format("{0}_{1}.txt",
+                                        _parms.Get("events"), dt.ToString("yyyyMMddHHmm")
+                                        ));
                 wtr = new StreamWriter(outFile);
             }
 
@@ -224,9 +222,8 @@ namespace EventCal
                 }
                 else if (row.line.ToUpper().Trim() == "[ENDDATA]")
                 {   // end of area of events
-                    // The dictionary is never cleared, so events from an earlier block are written
-                    // again in every later block.
                     dumpEvents(ref events, wtr);
+                    events.Clear();
                     wtr.WriteLine(row.line.ToUpper().Trim());
                     bEventsArea = false;
                 }

@@ -18,9 +18,7 @@ namespace BELRENIX.Utility
             string[] nodes = new string[0];
             while (buffer != null)
             {
-                // Only the text between the first and second '=' is kept, so a value containing
-                // '=' is cut short there.
-                nodes = buffer.Split('=');
+                nodes = buffer.Split('=', 2);
                 if (nodes.Length > 1)
                 {
                     // Lines without '=' are ignored, and a later line with the same key overrides
@@ -126,7 +124,7 @@ namespace BELRENIX.Utility
                 {
                     // "-pass=x" stores "x"; a bare "-no" stores an empty value, so Is must be used
                     // to test flags rather than Get.
-                    nodes = key.Split('=');
+                    nodes = key.Split('=', 2);
                     if (nodes.Length > 1)
                     {
                         _key[Normalize(nodes[0])] = nodes[1];
