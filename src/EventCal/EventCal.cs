@@ -206,7 +206,7 @@ namespace EventCal
                 wtr = new StreamWriter(outFile);
             }
 
-            awkLite awk = new BELRENIX.Utility.awkLite(evFile, "|");
+            awkLite awk = new awkLite(evFile, "|");
             awkRow row = new awkRow();
 
             while (awk.Next(row) > 0)
